@@ -104,6 +104,13 @@ namespace GSearch
         internal static readonly string[] safemap = { "moderate", "active", "off" };
         internal static readonly string[] scoringmap = { "", "d" };
         internal static readonly string[] lrtmap = { "blended", "kmlonly", "localonly" };
+        internal static readonly string[] lrmap = { "", "lang_en", "lang_fr", "lang_de", "lang_it", "lang_es" };
+        internal static readonly string[] imgszmap = { "", "icon", "small", "medium", "large", "xlarge", "huge" };
+        internal static readonly string[] imgcolormap = { "", "black", "blue", "brown", "gray", "green", "orange", "pink", "purple", "red", "teal", "white", "yellow" };
+        internal static readonly string[] imgtypemap = { "", "face", "photo", "clipart", "lineart" };
+        internal static readonly string[] filetypemap = { "", "jpg", "png", "gif", "bmp" };
+        internal static readonly string[] rightsmap = { "", "cc_publicdomain" };
+        internal static readonly string[] brrmap = { "0", "1" };
     }
 
     public class SearchArgs
@@ -114,9 +121,16 @@ namespace GSearch
                 + "&hl=" + ArgStrings.hlmap[Convert.ToInt32(HostLang)]
                 + "&rsz=" + ArgStrings.rszmap[Convert.ToInt32(ResultSize)]
                 + "&start=" + StartIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            if (!String.IsNullOrEmpty(ApiKey))
-                retVal += "&key=" + Uri.EscapeDataString(ApiKey);
+            retVal += OptionalArg("key", ApiKey);
             return retVal;
+        }
+
+        /// <summary>
+        /// "&amp;name=value" with the value escaped, or nothing when the value is empty.
+        /// </summary>
+        protected static string OptionalArg(string name, string value)
+        {
+            return String.IsNullOrEmpty(value) ? "" : "&" + name + "=" + Uri.EscapeDataString(value);
         }
 
         public string Terms { get; set; }
