@@ -111,6 +111,9 @@ namespace GSearch
         internal static readonly string[] filetypemap = { "", "jpg", "png", "gif", "bmp" };
         internal static readonly string[] rightsmap = { "", "cc_publicdomain" };
         internal static readonly string[] brrmap = { "0", "1" };
+        internal static readonly string[] psmap = { "", "as_psrg=1", "as_psra=1" };
+        internal static readonly string[] topicmap = { "", "h", "w", "b", "n", "t", "el", "p", "e", "s", "m" };
+        internal static readonly string[] nedmap = { "us", "uk", "ca", "au", "in" };
     }
 
     public class SearchArgs

@@ -111,5 +111,75 @@ namespace GSearch.Tests
             Assert.Equal("Ida Holm", results[0].Authors);
             Assert.Equal("http://books.example.com/tb/b3.jpg", results[0].TbUrl);
         }
+
+        [Fact]
+        public void BlogSearchReturnsTheBoundFields()
+        {
+            BlogSearchArgs blsa = Filled<BlogSearchArgs>("marathon training");
+            blsa.Scoring = (SearchScoring)0;
+            GBlogResults[] results = SearchRunner.Run<BlogSearchEventArgs>((progress, complete, failed) =>
+            {
+                GBlogSearch gbls = new GBlogSearch();
+                gbls.SearchProgressChanged += progress;
+                gbls.SearchComplete += complete;
+                gbls.SearchFailed += failed;
+                gbls.SearchAsync(blsa);
+            }).Complete.Result.Response.Results;
+            Assert.Single(results);
+            Assert.Equal("http://blog.example.com/p2", results[0].PostUrl);
+            Assert.Equal("Marathon training week 3", results[0].TitleNoFormatting);
+            Assert.Equal("Long runs and rest days.", results[0].Content);
+            Assert.Equal("http://blog.example.com/", results[0].BlogUrl);
+        }
+
+        [Fact]
+        public void PatentSearchReturnsTheBoundFields()
+        {
+            PatentSearchArgs psa = Filled<PatentSearchArgs>("bicycle lamp");
+            psa.Scoring = (SearchScoring)0;
+            psa.Types = (SearchPatentStatus)0;
+            GPatentResults[] results = SearchRunner.Run<PatentSearchEventArgs>((progress, complete, failed) =>
+            {
+                GPatentSearch gps = new GPatentSearch();
+                gps.SearchProgressChanged += progress;
+                gps.SearchComplete += complete;
+                gps.SearchFailed += failed;
+                gps.SearchAsync(psa);
+            }).Complete.Result.Response.Results;
+            Assert.Single(results);
+            Assert.Equal("http://patents.example.com/p3", results[0].Url);
+            Assert.Equal("Bicycle lamp holder", results[0].TitleNoFormatting);
+            Assert.Equal("A clamp for a lamp on the handlebar.", results[0].Content);
+            Assert.Equal("http://patents.example.com/tb/p3.png", results[0].TbUrl);
+        }
+
+        [Fact]
+        public void NewsSearchRunsOnATopicWithoutTerms()
+        {
+            // CheckGoButton allows a news search with no terms once a topic other than None is chosen.
+            NewsSearchArgs nsa = Filled<NewsSearchArgs>("");
+            nsa.Scoring = (SearchScoring)0;
+            nsa.Location = "";
+            nsa.QuotedPersonId = "";
+            nsa.Topic = (SearchNewsTopics)1;
+            nsa.Edition = (SearchNewsEdition)0;
+            SearchEvents<NewsSearchEventArgs> events = SearchRunner.Run<NewsSearchEventArgs>((progress, complete, failed) =>
+            {
+                GNewsSearch gns = new GNewsSearch();
+                gns.SearchProgressChanged += progress;
+                gns.SearchComplete += complete;
+                gns.SearchFailed += failed;
+                gns.SearchAsync(nsa);
+            });
+            Assert.Equal(SearchStatus.ResultsReceived, events.Progress[events.Progress.Count - 1].Status);
+            GNewsResults[] results = events.Complete.Result.Response.Results;
+            Assert.Equal(4, results.Length);
+            Assert.Equal("http://news.example.com/n1", results[0].Url);
+            Assert.Equal("Election results announced", results[0].TitleNoFormatting);
+            Assert.Equal("Votes counted overnight.", results[0].Content);
+            Assert.Equal("http://news.example.com/r/n1", results[0].SignedRedirectUrl);
+            Assert.Equal("Daily Example", results[0].Publisher);
+            Assert.Equal("http://news.example.com/c/n1", results[0].ClusterUrl);
+        }
     }
 }

@@ -12,7 +12,8 @@ namespace GSearch.Tests
         /// <summary>
         /// For each ComboBox of GSearchPad.xaml: the args that its Exec method fills, the property
         /// that takes the cast SelectedIndex, the items in order, and what each item sends ("" for
-        /// nothing, in which case no parameter starting with the given name may appear).
+        /// nothing, in which case no parameter starting with the given name may appear; a value with
+        /// "=" is a whole parameter).
         /// </summary>
         static readonly (string Box, Func<SearchArgs> Args, string Property, string Param, string Items, string Values)[] Lists =
         {
@@ -43,6 +44,19 @@ namespace GSearch.Tests
                 "All books|Full view only", "0|1"),
             ("LocalResultTypesList", () => new LocalSearchArgs(), "Results", "mrt",
                 "Blended|KML only|Local only", "blended|kmlonly|localonly"),
+            ("BlogSearchScoringList", () => new BlogSearchArgs(), "Scoring", "scoring",
+                "Relevance|Date", "|d"),
+            ("PatentSearchScoringList", () => new PatentSearchArgs(), "Scoring", "scoring",
+                "Relevance|Date", "|d"),
+            ("PatentSearchStatusList", () => new PatentSearchArgs(), "Types", "as_psr",
+                "All|Issued only|Filed only", "|as_psrg=1|as_psra=1"),
+            ("NewsSearchScoringList", () => new NewsSearchArgs(), "Scoring", "scoring",
+                "Relevance|Date", "|d"),
+            ("NewsSearchTopicList", () => new NewsSearchArgs(), "Topic", "topic",
+                "None|Headlines|World|Business|Nation|Science and technology|Elections|Politics|Entertainment|Sports|Health",
+                "|h|w|b|n|t|el|p|e|s|m"),
+            ("NewsSearchEditionList", () => new NewsSearchArgs(), "Edition", "ned",
+                "US|UK|Canada|Australia|India", "us|uk|ca|au|in"),
         };
 
         [Fact]
@@ -62,7 +76,9 @@ namespace GSearch.Tests
                     var property = args.GetType().GetProperty(list.Property);
                     property.SetValue(args, Enum.ToObject(property.PropertyType, i));
                     string query = args.ToQueryString() + "&";
-                    if (0 < values[i].Length)
+                    if (values[i].Contains('='))
+                        Assert.Contains("&" + values[i] + "&", query);
+                    else if (0 < values[i].Length)
                         Assert.Contains("&" + list.Param + "=" + values[i] + "&", query);
                     else
                         Assert.DoesNotContain("&" + list.Param, query);
@@ -90,6 +106,17 @@ namespace GSearch.Tests
             Assert.DoesNotContain("&as_sitesearch", isa.ToQueryString());
             isa.SearchDomain = "example.com";
             Assert.Contains("&as_sitesearch=example.com", isa.ToQueryString());
+
+            NewsSearchArgs nsa = new NewsSearchArgs();
+            nsa.Terms = "";
+            nsa.Location = "";
+            nsa.QuotedPersonId = "";
+            Assert.DoesNotContain("&geo", nsa.ToQueryString());
+            Assert.DoesNotContain("&qsid", nsa.ToQueryString());
+            nsa.Location = "Boston, MA";
+            nsa.QuotedPersonId = "tPjE5CDNzMicnM";
+            Assert.Contains("&geo=Boston%2C%20MA", nsa.ToQueryString());
+            Assert.Contains("&qsid=tPjE5CDNzMicnM", nsa.ToQueryString());
         }
     }
 }
