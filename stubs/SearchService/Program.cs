@@ -96,7 +96,11 @@ namespace SearchService
                 terms = query["geo"] ?? "";
             }
             string[] words = terms.ToLowerInvariant().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            List<JsonNode> matches = items.Where(item => words.All(word => Text(item).Contains(word))).ToList();
+            List<JsonNode> matches = items.Where(item =>
+            {
+                string text = Text(item);
+                return words.All(word => text.Contains(word));
+            }).ToList();
 
             int size = "large" == query["rsz"] ? 8 : 4;
             int start;
