@@ -157,7 +157,8 @@ namespace GSearch
 
         /// <summary>
         /// The query string is built on the calling thread, so a bad argument throws here. The
-        /// request runs on a BackgroundWorker whose events come back to the calling thread.
+        /// request runs on a BackgroundWorker whose events come back to the calling thread when it
+        /// has a synchronization context, as the window's dispatcher does.
         /// </summary>
         protected void SearchAsync(SearchArgs args)
         {
